@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Xunit;
 
 namespace Security.Tests
@@ -75,6 +76,12 @@ namespace Security.Tests
             {
                 Assert.Equal(cycle[i % 8192 % 3], written[i]);
             }
+
+            // Peter_Gutmann's passes 26 to 28 write the three rotations of 92 49 24 once more.
+            List<byte[]> gutmann = Shred(NewFile("gutmann.bin", 3), "Peter_Gutmann");
+            Assert.Equal(new byte[] { 0x92, 0x49, 0x24 }, gutmann[26]);
+            Assert.Equal(new byte[] { 0x49, 0x24, 0x92 }, gutmann[27]);
+            Assert.Equal(new byte[] { 0x24, 0x92, 0x49 }, gutmann[28]);
         }
 
         [Fact]
@@ -166,6 +173,29 @@ namespace Security.Tests
 
             Assert.Equal(new[] { 0, 1, 2 }, values.OrderBy(v => v));
             Assert.Throws<ArgumentOutOfRangeException>(() => Next(0));
+
+            // Four threads draw 20000 values together, ten times over. Fair draws repeat a value
+            // about once in all; callers that read each other's bytes repeat them by the hundred.
+            int repeats = 0;
+            for (int round = 0; round < 10; round++)
+            {
+                int[] drawn = new int[20000];
+                using (Barrier start = new Barrier(4))
+                {
+                    Thread[] threads = Enumerable.Range(0, 4).Select(t => new Thread(() =>
+                    {
+                        start.SignalAndWait();
+                        for (int i = t; i < drawn.Length; i += 4)
+                        {
+                            drawn[i] = Next(int.MaxValue);
+                        }
+                    })).ToArray();
+                    Array.ForEach(threads, thread => thread.Start());
+                    Array.ForEach(threads, thread => thread.Join());
+                }
+                repeats += drawn.Length - drawn.Distinct().Count();
+            }
+            Assert.True(repeats < 10);
         }
     }
 }

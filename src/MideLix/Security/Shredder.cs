@@ -261,7 +261,7 @@ namespace MideLix.Security
             if (callbackProgress != null) callbackProgress(fileInfo.FullName);
             // OpenWrite starts at offset 0 without truncating, so the same bytes are overwritten
             // in place and the file length stays the same.
-            Stream outputFileStream = File.OpenWrite(fileInfo.FullName);
+            using Stream outputFileStream = File.OpenWrite(fileInfo.FullName);
             for (long i2 = 0; i2 < blocks; i2++)
             {
                 outputFileStream.Write(fileByteBlock, 0, fileBlock);
@@ -271,8 +271,6 @@ namespace MideLix.Security
             }
 
             outputFileStream.Write(lastByteBlock, 0, lastByteArrayLenght);
-            // Not in a finally block, so an exception during a write leaves the stream open until
-            // it is collected, which can block the later delete.
             outputFileStream.Close();
             outputFileStream.Dispose();
         }
@@ -298,7 +296,7 @@ namespace MideLix.Security
                 lastByteBlock[i] = byte2write;
             }
             if (callbackProgress != null) callbackProgress(fileInfo.FullName);
-            Stream outputFileStream = File.OpenWrite(fileInfo.FullName);
+            using Stream outputFileStream = File.OpenWrite(fileInfo.FullName);
             for (long i = 0; i < blocks; i++)
             {
                 outputFileStream.Write(fileByteBlock, 0, fileBlock);
@@ -332,7 +330,7 @@ namespace MideLix.Security
                 lastByteBlock[i] = RandomByte();
             }
             if (callbackProgress != null) callbackProgress(fileInfo.FullName);
-            Stream outputFileStream = File.OpenWrite(fileInfo.FullName);
+            using Stream outputFileStream = File.OpenWrite(fileInfo.FullName);
             for (long i = 0; i < blocks; i++)
             {
                 outputFileStream.Write(fileByteBlock, 0, fileBlock);
@@ -569,7 +567,7 @@ namespace MideLix.Security
         }
         /// <summary>
         /// Thirty-five passes in a fixed order: the pass index alone decides the pattern, and
-        /// gutmanByte carries the state for the single-byte passes 9 to 27.
+        /// gutmanByte carries the state for the single-byte passes 9 to 24.
         /// </summary>
         private void Peter_Gutmann(FileInfo fileInfo, CallbackProgress callbackProgress)
         {
@@ -591,20 +589,19 @@ namespace MideLix.Security
                         ShredFileByByte(fileInfo, callbackProgress, 0xAA);
                         break;
                     case 6:
+                    case 25:
                         ShredFileByGutmannByte(fileInfo, callbackProgress, 0x92, 0x49, 0x24);
                         break;
                     case 7:
-                    case 25:
+                    case 26:
                         ShredFileByGutmannByte(fileInfo, callbackProgress, 0x49, 0x24, 0x92);
                         break;
                     case 8:
-                    case 26:
+                    case 27:
                         ShredFileByGutmannByte(fileInfo, callbackProgress, 0x24, 0x92, 0x49);
                         break;
                     case 9:
-                    case 27:
-                        // At pass 9 gutmanByte is still 0x00. At pass 27 it has just been reset to
-                        // 0x00 by pass 24.
+                        // At pass 9 gutmanByte is still 0x00.
                         ShredFileByByte(fileInfo, callbackProgress, gutmanByte);
                         break;
                     case 10:
@@ -627,8 +624,8 @@ namespace MideLix.Security
                         ShredFileByByte(fileInfo, callbackProgress, gutmanByte);
                         break;
                     case 24:
-                        // Pass 24 writes 0xFF (0xEE + 0x11), and the reset afterwards makes pass
-                        // 27 write 0x00.
+                        // Pass 24 writes 0xFF (0xEE + 0x11), and gutmanByte is reset to 0x00
+                        // afterwards.
                         gutmanByte += 0x11;
                         ShredFileByByte(fileInfo, callbackProgress, gutmanByte);
                         gutmanByte = 0x00;
@@ -796,7 +793,17 @@ namespace MideLix.Security
                 // The first delete can fail while another process still holds a handle. Retries up
                 // to about 21 times at 250 ms intervals; if the last retry throws, that exception
                 // propagates.
-                for (int retries = 0; dir2delete.Exists && retries++ <= 20; System.Threading.Thread.Sleep(250), dir2delete.Delete(false)) ;
+                for (int retries = 0; dir2delete.Exists && retries++ <= 20; )
+                {
+                    System.Threading.Thread.Sleep(250);
+                    try
+                    {
+                        dir2delete.Delete(false);
+                    }
+                    catch (IOException) when (retries <= 20)
+                    {
+                    }
+                }
             }
         }
         /*********************************************/

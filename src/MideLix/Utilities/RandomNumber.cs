@@ -20,13 +20,16 @@ namespace MideLix.Utilities
             {
                 throw new ArgumentOutOfRangeException("max");
             }
-            // The 4-byte buffer is static and shared by all callers, so concurrent calls can
-            // overwrite each other's bytes.
-            _Random.GetBytes(bytes);
-            // The result lies in the range 0 to max-1. A negative remainder is made positive by
-            // flipping its sign; int.MinValue % max is always larger than -max, so this cannot
-            // overflow.
-            value = BitConverter.ToInt32(bytes, 0) % max;
+            // The 4-byte buffer is static and shared by all callers, so it is filled and read
+            // under a lock.
+            lock (bytes)
+            {
+                _Random.GetBytes(bytes);
+                // The result lies in the range 0 to max-1. A negative remainder is made positive by
+                // flipping its sign; int.MinValue % max is always larger than -max, so this cannot
+                // overflow.
+                value = BitConverter.ToInt32(bytes, 0) % max;
+            }
             if (value < 0)
             {
                 value = -value;

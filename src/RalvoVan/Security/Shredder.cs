@@ -257,7 +257,7 @@ namespace RalvoVan.Security
 			// OpenWrite opens the existing file at position 0 without truncating it, so each pass
 			// overwrites from the start. Each pass opens the file again rather than reusing a
 			// stream.
-			Stream wrt = File.OpenWrite(fileInfo.FullName);
+			using Stream wrt = File.OpenWrite(fileInfo.FullName);
 			for (long j = 0; j < numBlock; j++)
 			{
 				wrt.Write(blockBytes, 0, fileBlock);
@@ -286,7 +286,7 @@ namespace RalvoVan.Security
 			}
 			if(callbackProgress != null)
 				callbackProgress(fileInfo.FullName);
-			Stream wrt = File.OpenWrite(fileInfo.FullName);
+			using Stream wrt = File.OpenWrite(fileInfo.FullName);
 			for (long i = 0; i < numBlock; i++)
 			{
 				wrt.Write(blockBytes, 0, fileBlock);
@@ -318,7 +318,7 @@ namespace RalvoVan.Security
 			}
 			if(callbackProgress != null)
 				callbackProgress(fileInfo.FullName);
-			Stream wrt = File.OpenWrite(fileInfo.FullName);
+			using Stream wrt = File.OpenWrite(fileInfo.FullName);
 			for (long i = 0; i < numBlock; i++)
 			{
 				wrt.Write(blockBytes, 0, fileBlock);
@@ -510,11 +510,11 @@ namespace RalvoVan.Security
 					case 21: oneBitStart = oneBitStart += 17; ShredFileByByte(fileInfo, callbackProgress, oneBitStart); continue;
 					case 22: oneBitStart = oneBitStart += 17; ShredFileByByte(fileInfo, callbackProgress, oneBitStart); continue;
 					case 23: oneBitStart = oneBitStart += 17; ShredFileByByte(fileInfo, callbackProgress, oneBitStart); continue;
-					// The value is reset after the 0xFF pass, so pass 27 writes 0x00.
+					// The value is reset to 0x00 after the 0xFF pass.
 					case 24: oneBitStart = oneBitStart += 17; ShredFileByByte(fileInfo, callbackProgress, oneBitStart); 	oneBitStart = 0x00;	continue;
-					case 25: ShredFileByGutmannByte(fileInfo, callbackProgress, 0x49, 0x24, 0x92); continue;
-					case 26: ShredFileByGutmannByte(fileInfo, callbackProgress, 0x24, 0x92, 0x49); continue;
-					case 27: ShredFileByByte(fileInfo, callbackProgress, oneBitStart); continue;
+					case 25: ShredFileByGutmannByte(fileInfo, callbackProgress, 0x92, 0x49, 0x24); continue;
+					case 26: ShredFileByGutmannByte(fileInfo, callbackProgress, 0x49, 0x24, 0x92); continue;
+					case 27: ShredFileByGutmannByte(fileInfo, callbackProgress, 0x24, 0x92, 0x49); continue;
 					case 28: ShredFileByGutmannByte(fileInfo, callbackProgress, 0x6D, 0xB6, 0xDB); continue;
 					case 29: ShredFileByGutmannByte(fileInfo, callbackProgress, 0xB6, 0xDB, 0x6D); continue;
 					case 30: ShredFileByGutmannByte(fileInfo, callbackProgress, 0xDB, 0x6D, 0xB6); continue;
@@ -650,16 +650,21 @@ namespace RalvoVan.Security
 			}
 			catch(IOException)
 			{
-				// The delete is retried every 250 ms while the directory still exists. After 21
-				// retries (about 5 seconds) the method returns without error, leaving the renamed
-				// directory behind.
+				// The delete is retried every 250 ms while the directory still exists. If the 21st
+				// retry (after about 5 seconds) also fails, its exception propagates.
 				int k = 0;
 				while(emptyDir.Exists)
 				{
 					if(k++ > 20)
 						return;
 					Thread.Sleep(250);
-					emptyDir.Delete(false);
+					try
+					{
+						emptyDir.Delete(false);
+					}
+					catch(IOException) when (k <= 20)
+					{
+					}
 				}
 			}
 		}
