@@ -496,22 +496,22 @@ namespace RalvoVan.Security
 					case 9: ShredFileByByte(fileInfo, callbackProgress, oneBitStart); continue;
 					// The value carries over from the previous case, so these cases depend on
 					// running in ascending order.
-					case 10: oneBitStart = oneBitStart += 17; ShredFileByByte(fileInfo, callbackProgress, oneBitStart); continue;
-					case 11: oneBitStart = oneBitStart += 17; ShredFileByByte(fileInfo, callbackProgress, oneBitStart); continue;
-					case 12: oneBitStart = oneBitStart += 17; ShredFileByByte(fileInfo, callbackProgress, oneBitStart); continue;
-					case 13: oneBitStart = oneBitStart += 17; ShredFileByByte(fileInfo, callbackProgress, oneBitStart); continue;
-					case 14: oneBitStart = oneBitStart += 17; ShredFileByByte(fileInfo, callbackProgress, oneBitStart); continue;
-					case 15: oneBitStart = oneBitStart += 17; ShredFileByByte(fileInfo, callbackProgress, oneBitStart); continue;
-					case 16: oneBitStart = oneBitStart += 17; ShredFileByByte(fileInfo, callbackProgress, oneBitStart); continue;
-					case 17: oneBitStart = oneBitStart += 17; ShredFileByByte(fileInfo, callbackProgress, oneBitStart); continue;
-					case 18: oneBitStart = oneBitStart += 17; ShredFileByByte(fileInfo, callbackProgress, oneBitStart); continue;
-					case 19: oneBitStart = oneBitStart += 17; ShredFileByByte(fileInfo, callbackProgress, oneBitStart); continue;
-					case 20: oneBitStart = oneBitStart += 17; ShredFileByByte(fileInfo, callbackProgress, oneBitStart); continue;
-					case 21: oneBitStart = oneBitStart += 17; ShredFileByByte(fileInfo, callbackProgress, oneBitStart); continue;
-					case 22: oneBitStart = oneBitStart += 17; ShredFileByByte(fileInfo, callbackProgress, oneBitStart); continue;
-					case 23: oneBitStart = oneBitStart += 17; ShredFileByByte(fileInfo, callbackProgress, oneBitStart); continue;
+					case 10: oneBitStart += 17; ShredFileByByte(fileInfo, callbackProgress, oneBitStart); continue;
+					case 11: oneBitStart += 17; ShredFileByByte(fileInfo, callbackProgress, oneBitStart); continue;
+					case 12: oneBitStart += 17; ShredFileByByte(fileInfo, callbackProgress, oneBitStart); continue;
+					case 13: oneBitStart += 17; ShredFileByByte(fileInfo, callbackProgress, oneBitStart); continue;
+					case 14: oneBitStart += 17; ShredFileByByte(fileInfo, callbackProgress, oneBitStart); continue;
+					case 15: oneBitStart += 17; ShredFileByByte(fileInfo, callbackProgress, oneBitStart); continue;
+					case 16: oneBitStart += 17; ShredFileByByte(fileInfo, callbackProgress, oneBitStart); continue;
+					case 17: oneBitStart += 17; ShredFileByByte(fileInfo, callbackProgress, oneBitStart); continue;
+					case 18: oneBitStart += 17; ShredFileByByte(fileInfo, callbackProgress, oneBitStart); continue;
+					case 19: oneBitStart += 17; ShredFileByByte(fileInfo, callbackProgress, oneBitStart); continue;
+					case 20: oneBitStart += 17; ShredFileByByte(fileInfo, callbackProgress, oneBitStart); continue;
+					case 21: oneBitStart += 17; ShredFileByByte(fileInfo, callbackProgress, oneBitStart); continue;
+					case 22: oneBitStart += 17; ShredFileByByte(fileInfo, callbackProgress, oneBitStart); continue;
+					case 23: oneBitStart += 17; ShredFileByByte(fileInfo, callbackProgress, oneBitStart); continue;
 					// The value is reset to 0x00 after the 0xFF pass.
-					case 24: oneBitStart = oneBitStart += 17; ShredFileByByte(fileInfo, callbackProgress, oneBitStart); 	oneBitStart = 0x00;	continue;
+					case 24: oneBitStart += 17; ShredFileByByte(fileInfo, callbackProgress, oneBitStart); 	oneBitStart = 0x00;	continue;
 					case 25: ShredFileByGutmannByte(fileInfo, callbackProgress, 0x92, 0x49, 0x24); continue;
 					case 26: ShredFileByGutmannByte(fileInfo, callbackProgress, 0x49, 0x24, 0x92); continue;
 					case 27: ShredFileByGutmannByte(fileInfo, callbackProgress, 0x24, 0x92, 0x49); continue;
