@@ -424,8 +424,7 @@ namespace MideLix.Security
         /// </summary>
         private static byte RandomByte()
         {
-            byte ret = Convert.ToByte(RandomNumber.Next(255));
-            return ret;
+            return Convert.ToByte(RandomNumber.Next(255));
         }
         /// <summary>
         /// Seven passes: 0xFF and 0x00 alternate for six passes, then 0xAA.

@@ -195,7 +195,7 @@ namespace RalvoVan.Security
 			}
 			else
 			{
-				return ((byte[])(this.catchBytes[key]));
+				return (byte[])this.catchBytes[key];
 			}
 		}
 		/// <summary>
@@ -223,7 +223,7 @@ namespace RalvoVan.Security
 			}
 			else
 			{
-				return ((byte[])(this.catchBytes[key]));
+				return (byte[])this.catchBytes[key];
 			}
 		}
 
@@ -386,8 +386,7 @@ namespace RalvoVan.Security
 		/// </summary>
 		private static byte RandomByte()
 		{
-			byte randomByte = Convert.ToByte(RandomNumber.Next(0xff));
-			return randomByte;
+			return Convert.ToByte(RandomNumber.Next(0xff));
 		}
 		private void German_VSITR(FileInfo fileInfo, CallbackProgress callbackProgress)
 		{
