@@ -7,7 +7,7 @@ namespace MideLix.Security
 {
     /// <summary>
     /// Overwrites file contents in place with fixed, repeating or random byte patterns and then
-    /// deletes the file; fixed-byte blocks are cached per instance in catchBytes.
+    /// deletes the file; fixed-byte blocks are cached per instance in cachedBytes.
     /// </summary>
     public class Shredder : IDisposable
     {
@@ -20,7 +20,7 @@ namespace MideLix.Security
         /// Maps a pattern key to a filled block of fileBlock bytes so repeated passes with the same
         /// pattern reuse one buffer instead of refilling it.
         /// </summary>
-        private Hashtable catchBytes = new Hashtable();
+        private Hashtable cachedBytes = new Hashtable();
 
         /// <summary>
         /// Selects the pass sequence ShredFile runs before deleting; each member maps to the
@@ -164,18 +164,18 @@ namespace MideLix.Security
             // which always contain underscores.
             string key = "key" + byte2write;
             byte[] fileByteBlock = new byte[fileBlock];
-            if (!catchBytes.ContainsKey(key))
+            if (!cachedBytes.ContainsKey(key))
             {
                 for (int i = 0; i < fileBlock; i++)
                 {
                     fileByteBlock[i] = byte2write;
                 }
-                catchBytes.Add(key, fileByteBlock);
+                cachedBytes.Add(key, fileByteBlock);
                 return fileByteBlock;
             }
             else
             {
-                return (byte[])catchBytes[key];
+                return (byte[])cachedBytes[key];
             }
         }
         /// <summary>
@@ -189,7 +189,7 @@ namespace MideLix.Security
             // Allocated on every call, but only filled and stored when the key is new.
             byte[] fileByteBlock = new byte[fileBlock];
             int i = 1;
-            if (!catchBytes.ContainsKey(key))
+            if (!cachedBytes.ContainsKey(key))
             {
                 for (int x = 0; x < fileBlock; x++)
                 {
@@ -211,12 +211,12 @@ namespace MideLix.Security
 
 
                 }
-                catchBytes.Add(key, fileByteBlock);
+                cachedBytes.Add(key, fileByteBlock);
                 return fileByteBlock;
             }
             else
             {
-                return (byte[])catchBytes[key];
+                return (byte[])cachedBytes[key];
             }
         }
 
@@ -655,11 +655,11 @@ namespace MideLix.Security
 
         /// <summary>
         /// Only drops the cache. Calling any pass method after this throws a
-        /// NullReferenceException, because CacheBytes uses catchBytes.
+        /// NullReferenceException, because CacheBytes uses cachedBytes.
         /// </summary>
         public void Dispose()
         {
-            catchBytes = null;
+            cachedBytes = null;
         }
 
         #endregion

@@ -45,7 +45,7 @@ namespace RalvoVan.Security
         /// <summary>
         /// The cached bytes
         /// </summary>
-        private System.Collections.Hashtable catchBytes = new System.Collections.Hashtable();
+        private System.Collections.Hashtable cachedBytes = new System.Collections.Hashtable();
 
         /// <summary>
         /// Construct Shredder
@@ -184,18 +184,18 @@ namespace RalvoVan.Security
 		{
 			string key = "key" + byte2write;
 			byte[] bytes = new byte[fileBlock];
-			if (!this.catchBytes.ContainsKey(key))
+			if (!this.cachedBytes.ContainsKey(key))
 			{
 				for (int i = 0; i < fileBlock; i++)
 				{
 					bytes[i] = byte2write;
 				}
-				this.catchBytes.Add(key, bytes);
+				this.cachedBytes.Add(key, bytes);
 				return bytes;
 			}
 			else
 			{
-				return (byte[])this.catchBytes[key];
+				return (byte[])this.cachedBytes[key];
 			}
 		}
 		/// <summary>
@@ -207,7 +207,7 @@ namespace RalvoVan.Security
 			string key = "key" + byte2write1 + "_" + byte2write2 + "_" + byte2write3;
 			byte[] bytes = new byte[fileBlock];
 			int i = 1;
-			if (!this.catchBytes.ContainsKey(key))
+			if (!this.cachedBytes.ContainsKey(key))
 			{
 				for (int j = 0; j < fileBlock; j++)
 				{
@@ -218,12 +218,12 @@ namespace RalvoVan.Security
 						case 3: bytes[j] = byte2write3; i = 1;	break;
 					}
 				}
-				this.catchBytes.Add(key, bytes);
+				this.cachedBytes.Add(key, bytes);
 				return bytes;
 			}
 			else
 			{
-				return (byte[])this.catchBytes[key];
+				return (byte[])this.cachedBytes[key];
 			}
 		}
 
@@ -237,19 +237,19 @@ namespace RalvoVan.Security
 			// is overwritten in place without growing. A zero-length file gets no block writes and
 			// one write of zero bytes.
 			long fileSize = fileInfo.Length;
-			int reminder = (int)(fileSize % fileBlock);
+			int remainder = (int)(fileSize % fileBlock);
 			byte[] blockBytes = new byte[fileBlock];
-			byte[] reminderBytes = new byte[reminder];
+			byte[] remainderBytes = new byte[remainder];
 			long numBlock = (int)(fileSize / fileBlock);
 			CacheBytesForGutmann(byte2write1, byte2write2, byte2write3).CopyTo(blockBytes, 0);
 			int i = 1;
-			for (int j = 0; j < reminder; j++)
+			for (int j = 0; j < remainder; j++)
 			{
 				switch (i) 
 				{
-					case 1: reminderBytes[j] = byte2write1;	i = 2; break;
-					case 2: reminderBytes[j] = byte2write2;	i = 3; break;
-					case 3: reminderBytes[j] = byte2write3; i = 1;	break;
+					case 1: remainderBytes[j] = byte2write1;	i = 2; break;
+					case 2: remainderBytes[j] = byte2write2;	i = 3; break;
+					case 3: remainderBytes[j] = byte2write3; i = 1;	break;
 				}
 			}
 			if(callbackProgress != null)
@@ -265,7 +265,7 @@ namespace RalvoVan.Security
 				// next one is written.
 				wrt.Flush();
 			}
-			wrt.Write(reminderBytes, 0, reminder);
+			wrt.Write(remainderBytes, 0, remainder);
 			wrt.Close();
 			wrt.Dispose();
 		}
@@ -275,14 +275,14 @@ namespace RalvoVan.Security
 		private void ShredFileByByte(FileInfo fileInfo, CallbackProgress callbackProgress, byte byte2write)
 		{
 			long fileSize = fileInfo.Length;
-			int reminder = (int)(fileSize % fileBlock);
+			int remainder = (int)(fileSize % fileBlock);
 			byte[] blockBytes = new byte[fileBlock];
-			byte[] reminderBytes = new byte[reminder];
+			byte[] remainderBytes = new byte[remainder];
 			long numBlock = (int)(fileSize / fileBlock);
 			CacheBytes(byte2write).CopyTo(blockBytes, 0);
-			for (int i = 0; i < reminder; i++)
+			for (int i = 0; i < remainder; i++)
 			{
-				reminderBytes[i] = byte2write;
+				remainderBytes[i] = byte2write;
 			}
 			if(callbackProgress != null)
 				callbackProgress(fileInfo.FullName);
@@ -292,7 +292,7 @@ namespace RalvoVan.Security
 				wrt.Write(blockBytes, 0, fileBlock);
 				wrt.Flush();
 			}
-			wrt.Write(reminderBytes, 0, reminder);
+			wrt.Write(remainderBytes, 0, remainder);
 			wrt.Close();
 			wrt.Dispose();
 		}
@@ -304,17 +304,17 @@ namespace RalvoVan.Security
 		private static void ShredFileByRandomByte(FileInfo fileInfo, CallbackProgress callbackProgress)
 		{
 			long fileSize = fileInfo.Length;
-			int reminder = (int)(fileSize % fileBlock);
+			int remainder = (int)(fileSize % fileBlock);
 			byte[] blockBytes = new byte[fileBlock];
-			byte[] reminderBytes = new byte[reminder];
+			byte[] remainderBytes = new byte[remainder];
 			long numBlock = (int)(fileSize / fileBlock);
 			for (int i = 0; i < fileBlock; i++)
 			{
 				blockBytes[i] = RandomByte();
 			}
-			for (int i = 0; i < reminder; i++)
+			for (int i = 0; i < remainder; i++)
 			{
-				reminderBytes[i] = RandomByte();
+				remainderBytes[i] = RandomByte();
 			}
 			if(callbackProgress != null)
 				callbackProgress(fileInfo.FullName);
@@ -324,7 +324,7 @@ namespace RalvoVan.Security
 				wrt.Write(blockBytes, 0, fileBlock);
 				wrt.Flush();
 			}
-			wrt.Write(reminderBytes, 0, reminder);
+			wrt.Write(remainderBytes, 0, remainder);
 			wrt.Close();
 			wrt.Dispose();
 		}
@@ -532,7 +532,7 @@ namespace RalvoVan.Security
         {
             // After Dispose, any pattern pass throws because the cache is gone. The wrapping in
             // ShredFile reports that as an IOException.
-            this.catchBytes = null;
+            this.cachedBytes = null;
         }
 
 		#region Shred Directory
@@ -722,9 +722,9 @@ namespace RalvoVan.Security
 		{
 			if (directoryInfo.Exists)
 			{
-				DirectoryInfo[] subDic = directoryInfo.GetDirectories();
+				DirectoryInfo[] subDirectories = directoryInfo.GetDirectories();
 				// Subdirectories are processed before the directory's own files, depth first.
-				foreach (DirectoryInfo subDirectoryInfo in subDic)
+				foreach (DirectoryInfo subDirectoryInfo in subDirectories)
 				{
 					ShredFilesRecurssiveDir(subDirectoryInfo, shredMethod, filePattern, callbackProgress);
 				}
